@@ -44,7 +44,8 @@ namespace DorroVan
                 Font = new Font("Segoe UI", 14f, FontStyle.Bold),
                 ForeColor = Color.FromArgb(230, 202, 159),
                 Location = new Point(20, 15),
-                AutoSize = true
+                AutoSize = true,
+                UseMnemonic = false
             };
             headerPanel.Controls.Add(lblTitle);
 
@@ -54,7 +55,8 @@ namespace DorroVan
                 Font = new Font("Segoe UI", 9f, FontStyle.Regular),
                 ForeColor = Color.FromArgb(160, 180, 170),
                 Location = new Point(22, 45),
-                AutoSize = true
+                AutoSize = true,
+                UseMnemonic = false
             };
             headerPanel.Controls.Add(lblSubtitle);
 
@@ -64,7 +66,8 @@ namespace DorroVan
                 Font = new Font("Segoe UI", 9f, FontStyle.Regular),
                 ForeColor = Color.FromArgb(200, 220, 210),
                 Location = new Point(24, 100),
-                Size = new Size(480, 120)
+                Size = new Size(480, 120),
+                UseMnemonic = false
             };
             Controls.Add(lblWelcome);
 
@@ -93,7 +96,8 @@ namespace DorroVan
                 ForeColor = Color.FromArgb(230, 202, 159),
                 Font = new Font("Segoe UI", 9f),
                 Location = new Point(24, 280),
-                Size = new Size(350, 24)
+                Size = new Size(350, 24),
+                UseMnemonic = false
             };
             Controls.Add(chkLaunch);
 
@@ -186,10 +190,9 @@ namespace DorroVan
 
                 // Create local launch script
                 string batPath = Path.Combine(installDir, "Run-TaxSync.bat");
-                // The script names the page by a relative path. It only finds the page when the
-                // current directory is the install folder, as it is when the script is started
-                // from that folder.
-                File.WriteAllText(batPath, "@echo off\r\nstart \"\" \"TaxSync.html\"\r\n");
+                // The script names the page by its own folder (%~dp0), so it finds the page
+                // whatever the current directory is.
+                File.WriteAllText(batPath, "@echo off\r\nstart \"\" \"%~dp0TaxSync.html\"\r\n");
 
                 progressBar.Value = 80;
                 lblStatus.Text = "Creating Desktop shortcut...";
@@ -222,6 +225,7 @@ namespace DorroVan
                 lblStatus.Text = "Installation completed successfully!";
                 btnInstall.Text = "Finished";
                 btnInstall.Enabled = true;
+                btnCancel.Enabled = true;
                 // Remove the install handler before adding the finish handler. Otherwise a later
                 // click would run the install again and then also close the form.
                 btnInstall.Click -= BtnInstall_Click;

@@ -56,11 +56,12 @@ namespace DorroVan.Tests
             string text = Encoding.UTF8.GetString(page);
             Assert.StartsWith("<!DOCTYPE html>", text);
             Assert.Contains("يعمل محلياً 100% دون الحاجة للاتصال بالإنترنت.", text);
-            Assert.Equal("@echo off\r\nstart \"\" \"TaxSync.html\"\r\n", File.ReadAllText(Path.Combine(InstallDir, "Run-TaxSync.bat")));
+            Assert.Equal("@echo off\r\nstart \"\" \"%~dp0TaxSync.html\"\r\n", File.ReadAllText(Path.Combine(InstallDir, "Run-TaxSync.bat")));
             Assert.Equal(new[] { "Installation Complete" }, captions);
             Assert.Single(wizard.Controls.OfType<Label>(), l => l.Text == "Installation completed successfully!");
             Assert.Equal(100, wizard.Controls.OfType<ProgressBar>().Single().Value);
             Assert.True(Find("Finished").Enabled);
+            Assert.True(Find("Cancel").Enabled);
         }
 
         [Fact]
