@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using DorroVan;
 using Xunit;
 
 namespace DorroVan.Tests
